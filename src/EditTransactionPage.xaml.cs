@@ -42,8 +42,9 @@ namespace ZhangZhongZhangBu
                 selectedIndexAccount = App.ViewModel.SpecificTransactionItem.Account.Id;
                 inputAccount.SelectedItem = App.ViewModel.SetAccount(selectedIndexAccount);
 
-                // The sign is dropped here; the +/- toggle decides it again on save, so the toggle
-                // has to show the item's direction for the sign to be kept.
+                // The sign is dropped here and shown by the +/- toggle instead, which decides it
+                // again on save.
+                withdrawToggle.Content = App.ViewModel.SpecificTransactionItem.ItemAmount < 0 ? "-" : "+";
                 inputAmount.Text = Math.Abs(App.ViewModel.SpecificTransactionItem.ItemAmount).ToString();
                 // Parsing and reformatting with {0:N} gives two decimals with group separators,
                 // for example 1234.5 becomes "1,234.50" in an en-US culture.

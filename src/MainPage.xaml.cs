@@ -45,9 +45,8 @@ namespace ZhangZhongZhangBu
         {
             StackPanel stackPanel = (StackPanel)sender;
             TransactionAccount account = (TransactionAccount)stackPanel.DataContext;
-            // The account name goes into the query string unescaped, so the receiving page sees it
-            // exactly as concatenated here.
-            NavigationService.Navigate(new Uri("/AccountPage.xaml?accountName=" + account.Name + "&accountId=" + account.Id, UriKind.Relative));
+            // The account name is escaped in the query string; the receiving page sees it unescaped.
+            NavigationService.Navigate(new Uri("/AccountPage.xaml?accountName=" + Uri.EscapeDataString(account.Name) + "&accountId=" + account.Id, UriKind.Relative));
         }
 
         private void ApplicationBarIconButton_Click_1(object sender, EventArgs e)
