@@ -5,6 +5,7 @@ using System.Globalization;
 using Stubs;
 using ZhangZhongZhangBu;
 
+// The phone's zh-CN region shows numbers with two decimals.
 var region = new CultureInfo("zh-CN");
 region.NumberFormat.NumberDecimalDigits = 2;
 CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = region;
