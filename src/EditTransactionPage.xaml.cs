@@ -121,14 +121,14 @@ namespace ZhangZhongZhangBu
         }
 
         /// <summary>
-        /// float.Parse throws on text that is not a number in the current culture.
+        /// Text that is not a number in the current culture becomes "0.00", as an empty box does.
         /// </summary>
         private void inputAmount_LostFocus(object sender, RoutedEventArgs e)
         {
             //格式化数字显示
             if (inputAmount.Text == "") { inputAmount.Text = "0.00"; }
             else
-            { inputAmount.Text = string.Format("{0:N}", float.Parse(inputAmount.Text)); }
+            { inputAmount.Text = float.TryParse(inputAmount.Text, out float amount) ? string.Format("{0:N}", amount) : "0.00"; }
         }
 
         private void appBarCancelButton_Click(object sender, EventArgs e)

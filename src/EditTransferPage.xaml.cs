@@ -77,7 +77,7 @@ namespace ZhangZhongZhangBu
             //格式化数字显示
             if (inputAmount.Text == "") { inputAmount.Text = "0.00"; }
             else
-            { inputAmount.Text = string.Format("{0:N}", float.Parse(inputAmount.Text)); }
+            { inputAmount.Text = float.TryParse(inputAmount.Text, out float amount) ? string.Format("{0:N}", amount) : "0.00"; }
         }
 
         private void appBarCancelButton_Click(object sender, EventArgs e)

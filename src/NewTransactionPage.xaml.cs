@@ -83,10 +83,10 @@ namespace ZhangZhongZhangBu
         // 金额失去焦点时格式化数值
         private void inputAmount_LostFocus(object sender, RoutedEventArgs e)
         {
-            // An empty field becomes "0.00", which the OK handler treats as no amount.
+            // An empty field, or one that is not a number, becomes "0.00", which the OK handler treats as no amount.
             if (inputAmount.Text == "") inputAmount.Text = "0.00";
             else
-            inputAmount.Text = string.Format("{0:N}", float.Parse(inputAmount.Text));
+            inputAmount.Text = float.TryParse(inputAmount.Text, out float amount) ? string.Format("{0:N}", amount) : "0.00";
         }
 
         // 新账目：取消返回

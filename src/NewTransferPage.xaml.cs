@@ -39,7 +39,7 @@ namespace ZhangZhongZhangBu
         {
             if (inputAmount.Text == "") inputAmount.Text = "0.00";
             else
-            inputAmount.Text = string.Format("{0:N}", float.Parse(inputAmount.Text));
+            inputAmount.Text = float.TryParse(inputAmount.Text, out float amount) ? string.Format("{0:N}", amount) : "0.00";
         }
 
         // 新转账：取消返回

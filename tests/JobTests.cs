@@ -114,11 +114,11 @@ public class JobTests
     }
 
     [Fact]
-    public void NewEntry_SavesEveryField_RejectsAnEmptyAmount()
+    public void NewEntry_SavesEveryField_RejectsAnEmptyOrMalformedAmount()
     {
-        string screen = Run("tap 记一笔", "tap 确定", "type inputAmount", "tap 确定",
+        string screen = Run("tap 记一笔", "tap 确定", "type inputAmount", "tap 确定", "type inputAmount 1..2", "tap 确定",
             "type inputAmount 1234.5", "tap -", "type inputName 工资", "pick inputCategory 10", "pick inputAccount 1", "date inputDate 2026-03-04", "tap 确定");
-        Assert.Equal(2, screen.Split("请输入金额。").Length - 1);
+        Assert.Equal(3, screen.Split("请输入金额。").Length - 1);
         Assert.Contains("inputAmount: [1,234.50]", screen);
         TransactionItem item = Assert.Single(Database().Items);
         Assert.Equal((1234.5f, "工资", "收入", "借记卡", new DateTime(2026, 3, 4)), (item.ItemAmount, item.ItemName, item.Category.Name, item.Account.Name, item.ItemDate));
@@ -137,7 +137,7 @@ public class JobTests
     [Fact]
     public void EditEntry_SavesCategoryAccountAmountNameAndDate()
     {
-        string screen = Run(Spend5.Concat(new[] { "item itemList 0", "pick inputCategory 2", "pick inputAccount 2", "type inputAmount 8",
+        string screen = Run(Spend5.Concat(new[] { "item itemList 0", "pick inputCategory 2", "pick inputAccount 2", "type inputAmount 1..2", "type inputAmount 8",
             "type inputName 地铁", "date inputDate 2025-05-06", "tap 确定", "item itemList 0" }).ToArray());
         Assert.Contains("inputAmount: [8.00]\n(-)\ninputName: [地铁]\ninputCategory: <交通>\ninputAccount: <信用卡>\ninputDate: 2025-05-06", screen.Replace("\r", ""));
         TransactionItem item = Assert.Single(Database().Items);
@@ -168,7 +168,7 @@ public class JobTests
     [Fact]
     public void NewTransfer_WritesTwoLinkedEntriesAndMovesTheMoney()
     {
-        Run(Transfer200);
+        Run(new[] { "tap 转账", "type inputAmount 1..2" }.Concat(Transfer200.Skip(1)).ToArray());
         var items = Database().Items.OrderBy(i => i.ItemAmount).ToList();
         Assert.Equal(("借记卡", "转出", 0, -200f), (items[0].Account.Name, items[0].ItemTransferFlow, items[0].ItemTransferOtherAccountIndex, items[0].ItemAmount));
         Assert.Equal(("现金", "转入", 1, 200f), (items[1].Account.Name, items[1].ItemTransferFlow, items[1].ItemTransferOtherAccountIndex, items[1].ItemAmount));
@@ -180,7 +180,7 @@ public class JobTests
     [Fact]
     public void EditAndDeleteTransfer_FromEitherHalf()
     {
-        string screen = Run(Transfer200.Concat(new[] { "item itemList 0", "type inputAmount 150", "tap 确定", "item itemList 1" }).ToArray());
+        string screen = Run(Transfer200.Concat(new[] { "item itemList 0", "type inputAmount 1..2", "type inputAmount 150", "tap 确定", "item itemList 1" }).ToArray());
         Assert.Equal(2, screen.Replace("\r", "").Split("inputAmount: [150.00]\ninputName: [（未命名项目）]\ninputAccount: <借记卡>\ninputTransferAccount: <现金>").Length - 1);
         Assert.Equal((-150f, 150f), (Balance("借记卡"), Balance("现金")));
 
