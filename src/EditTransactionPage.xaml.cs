@@ -19,7 +19,7 @@ namespace ZhangZhongZhangBu
 
         private int currentTransactionItemId;
         private int selectedIndexCategory;
-        private int selectedIndexAccount;
+        private int selectedAccountId;
 
         /// <summary>
         /// Without a transactionItemId nothing is loaded, and currentTransactionItemId stays 0 for
@@ -39,8 +39,8 @@ namespace ZhangZhongZhangBu
                 inputCategory.SelectedIndex = selectedIndexCategory;
                 // Unlike category, the account is chosen through SetAccount by id rather than by
                 // index arithmetic.
-                selectedIndexAccount = App.ViewModel.SpecificTransactionItem.Account.Id;
-                inputAccount.SelectedItem = App.ViewModel.SetAccount(selectedIndexAccount);
+                selectedAccountId = App.ViewModel.SpecificTransactionItem.Account.Id;
+                inputAccount.SelectedItem = App.ViewModel.SetAccount(selectedAccountId);
 
                 // The sign is dropped here and shown by the +/- toggle instead, which decides it
                 // again on save.
