@@ -58,8 +58,8 @@ namespace ZhangZhongZhangBu
         {
             if (NavigationContext.QueryString.ContainsKey("accountId"))
             {
-                int viaId = int.Parse(NavigationContext.QueryString["accountId"].ToString());
-                inputAccount.SelectedItem = App.ViewModel.SetAccount(viaId);
+                int accountId = int.Parse(NavigationContext.QueryString["accountId"].ToString());
+                inputAccount.SelectedItem = App.ViewModel.SetAccount(accountId);
                 // The query string is cleared so returning to this page does not overwrite the
                 // account the user picked afterwards.
                 NavigationContext.QueryString.Clear();
